@@ -199,6 +199,33 @@ namespace EwExcelAddIn
 			return strListMacroVar;
 		}
 
+		/// <summary>
+		/// Column A of the MacroList sheet lists each inserted macro once, in the row below its last
+		/// used row.
+		/// </summary>
+		private void addMacroToMacroListRange(Excel.Worksheet xlsWorksheet, string strMacroName)
+		{
+			int nRow = xlsWorksheet.UsedRange.Rows.Count;
+			for (int i = 1; i <= nRow; i++)
+			{
+				if (xlsWorksheet.Cells[i, 1].Text == strMacroName)
+					return;
+			}
+			if (xlsWorksheet.Cells[nRow, 1].Text != "")
+				nRow++;
+			xlsWorksheet.Cells[nRow, 1] = strMacroName;
+		}
+
+		/// <summary>
+		/// Prepares a new workbook for macro rows: the macro name header in A1 of its active sheet and
+		/// a MacroList sheet.
+		/// </summary>
+		public void initWorkbook(Excel.Workbook xlsWorkbook)
+		{
+			xlsWorkbook.ActiveSheet.Cells[1, 1] = mStrCol_MacroName;
+			xlsWorkbook.Worksheets.Add().Name = mStrNamedRange_MacroList;
+		}
+
 		public void insertMacro(ref EwEnvironmentX ewEnvironment, ref EwApplicationX ewApplicationX)
 		{
 			if (!checkActiveSheet())
@@ -241,7 +268,7 @@ namespace EwExcelAddIn
 					List<string> strListMacroVar = getMacroVariables(projectMacro);
 
 					addMacroOnActiveSheet(strMacroName, strListMacroVar);
-					if (xlsWorksheet == null)
+					if (xlsWorksheet != null)
 						addMacroToMacroListRange(xlsWorksheet, strMacroName);
 				}
 			}
