@@ -15,18 +15,19 @@ namespace EwAPI
 	public static class EwApiUtil
 	{
 		public static string GetAPIAppName() { return "CAD Stand-in"; }
+		internal static T wrap<T>(object oImpl) { return (T)Marshal.GetTypedObjectForIUnknown(Marshal.GetIUnknownForObject(oImpl), typeof(ComObject)); }
 	}
 
 	public class EwEnvironmentX
 	{
 		public EwEnvironmentX() { Console.WriteLine(EwApiUtil.GetAPIAppName() + " started"); }
 		public EwApplicationX getEwApplication(out EwErrorCode eError) { eError = EwErrorCode.EW_NONE; return new EwApplicationX(); }
-		public EwProjectManagerX getEwMacroManager(out EwErrorCode eError) { eError = EwErrorCode.EW_NONE; return Dialog.wrap<EwProjectManagerX>(new MacroLibrary()); }
+		public EwProjectManagerX getEwMacroManager(out EwErrorCode eError) { eError = EwErrorCode.EW_NONE; return EwApiUtil.wrap<EwProjectManagerX>(new MacroLibrary()); }
 	}
 
 	public class EwApplicationX
 	{
-		public EwDialogMacroSelectorX getEwDialogMacroSelector(out EwErrorCode eError) { eError = EwErrorCode.EW_NONE; return Dialog.wrap<EwDialogMacroSelectorX>(new MacroLibrary()); }
+		public EwDialogMacroSelectorX getEwDialogMacroSelector(out EwErrorCode eError) { eError = EwErrorCode.EW_NONE; return EwApiUtil.wrap<EwDialogMacroSelectorX>(new MacroLibrary()); }
 		public EwDialogNewProjectX getEwDialogNewProject(out EwErrorCode eError) { return Dialog.get<EwDialogNewProjectX>("New project", out eError); }
 		public EwDialogProjectManagerX getEwDialogProjectManager(out EwErrorCode eError) { return Dialog.get<EwDialogProjectManagerX>("Project manager", out eError); }
 		public EwDialogExcelAutomationX getEwDialogExcelAutomation(out EwErrorCode eError) { return Dialog.get<EwDialogExcelAutomationX>("Excel automation", out eError); }
@@ -73,8 +74,7 @@ namespace EwAPI
 	class Dialog : EwDialogNewProjectX, EwDialogProjectManagerX, EwDialogExcelAutomationX, EwDialogConnectedUsersX
 	{
 		private string mStrName;
-		public static T wrap<T>(object oImpl) { return (T)Marshal.GetTypedObjectForIUnknown(Marshal.GetIUnknownForObject(oImpl), typeof(ComObject)); }
-		public static T get<T>(string strName, out EwErrorCode eError) { eError = EwErrorCode.EW_NONE; return wrap<T>(new Dialog { mStrName = strName }); }
+		public static T get<T>(string strName, out EwErrorCode eError) { eError = EwErrorCode.EW_NONE; return EwApiUtil.wrap<T>(new Dialog { mStrName = strName }); }
 		public bool show(out EwErrorCode eError) { Console.WriteLine(mStrName + " dialog shown"); eError = EwErrorCode.EW_NONE; return true; }
 	}
 
