@@ -180,7 +180,6 @@ namespace EwExcelAddIn
 			{
 				ewProjectX.open(EwOpenProjectMode.kOpenForRead);
 				System.Array strMacroVariables = ewProjectX.getMacroVariables(out eError);
-				ewProjectX.close();
 				// On an API error or exception, an empty list is returned and the macro is
 				// inserted without variables.
 				if (eError == EwErrorCode.EW_NONE)
@@ -195,6 +194,10 @@ namespace EwExcelAddIn
 			catch(Exception ex)
 			{
 				eError = EwErrorCode.EW_UNDEFINED_ERROR;
+			}
+			finally
+			{
+				ewProjectX.close();
 			}
 			return strListMacroVar;
 		}
@@ -238,6 +241,8 @@ namespace EwExcelAddIn
 			EwErrorCode eError;
 
 			ewDlgMacroSelectorX = ewApplicationX.getEwDialogMacroSelector(out eError);
+			if (ewDlgMacroSelectorX == null)
+				return;
 
 			object oSelectedMacroID;
 			bool bOK = ewDlgMacroSelectorX.show(out oSelectedMacroID, out eError);
@@ -275,6 +280,7 @@ namespace EwExcelAddIn
 			catch (Exception ex)
 			{
 				string strErrorMsg = ex.Message;
+				MessageBox.Show(strErrorMsg, Strings.StrError);
 			}
 
 			if (mngrMacroProject != null)
