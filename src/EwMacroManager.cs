@@ -191,7 +191,7 @@ namespace EwExcelAddIn
 					}
 				}
 			}
-			catch(Exception ex)
+			catch(Exception)
 			{
 				eError = EwErrorCode.EW_UNDEFINED_ERROR;
 			}
